@@ -1,0 +1,7 @@
+namespace IntegraInstaller
+{
+    public partial class App : System.Windows.Application
+    {
+
+    }
+}

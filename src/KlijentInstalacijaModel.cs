@@ -1,0 +1,6 @@
+namespace IntegraInstaller
+{
+    class KlijentInstalacijaModel
+    {
+    }
+}
