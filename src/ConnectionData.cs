@@ -7,7 +7,7 @@ namespace IntegraInstaller
 
         public static string FtpUser { get; } = "installer";
         public static string FtpPass { get; } = "<FTP_PASSWORD>";
-        public static string FtpRoot { get; } = "ftp://files.example/";
+        public static string FtpRoot { get; } = System.Environment.GetEnvironmentVariable("INSTALLER_FTP_ROOT") ?? "ftp://files.example/";
         public static string FtpInstallationRoot { get; } = "integracad/install/IntegraCAD_2017/";
         public static string InstallDataProcFile { get; } = "setup.xml";
     }
