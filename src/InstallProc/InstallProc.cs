@@ -34,16 +34,13 @@ namespace IntegraInstaller.InstallProc
                 ConnectionData.mainFolderPath = getCorrectProgramFiles() + "Garrino Ing\\";
                 Console.WriteLine("InstallProc: downloading installation data");
                 WebCommunicator.createListOfFiles(ConnectionData.FtpInstallationRoot, "temporary", InstallDir);
-                WebCommunicator.createDirs();
-                if (!WebCommunicator.DownloadAll())
+                if (!downloadListedFiles())
                     return;
 
+                // each step, then what it listed; a step or a download that fails ends the install
                 foreach (var exception in XDocument.Load(TemporaryDir + ConnectionData.InstallDataProcFile).Root.Elements("Exception"))
                 {
-                    if (!ExceptionDispatcher.Handle(exception))
-                        return;
-                    WebCommunicator.createDirs();
-                    if (!WebCommunicator.DownloadAll())
+                    if (!ExceptionDispatcher.Handle(exception) || !downloadListedFiles())
                         return;
                 }
                 Console.WriteLine("InstallProc: installation finished");
@@ -56,6 +53,12 @@ namespace IntegraInstaller.InstallProc
             {
                 installation_running = 0;
             }
+        }
+
+        private static bool downloadListedFiles()
+        {
+            WebCommunicator.createDirs();
+            return WebCommunicator.DownloadAll();
         }
 
         public static string getConnString(string template_type, string db_server_name, string db_username, string db_password)
