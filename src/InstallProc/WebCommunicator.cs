@@ -30,13 +30,9 @@ namespace IntegraInstaller.InstallProc
             var request = (FtpWebRequest)WebRequest.Create(ConnectionData.FtpRoot + path);
             request.Credentials = new NetworkCredential(ConnectionData.FtpUser, ConnectionData.FtpPass);
             request.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
-            var lines = new List<string>();
+            string[] lines;
             using (var reader = new StreamReader(request.GetResponse().GetResponseStream()))
-            {
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                    lines.Add(line);
-            }
+                lines = reader.ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var line in lines)
             {
                 // unix listing: permissions, links, owner, group, size, month, day, time, name
