@@ -143,16 +143,12 @@ namespace IntegraInstaller
                     }
                     catch
                     {
-                        try
-                        {
-                            // for home type
-                            SqlCommand command = new SqlCommand("ALTER USER[" + sqlUser + "] WITH LOGIN = [" + sqlUser + "] " +
-                            "USE[" + sqlDbName + "] " +
-                            "ALTER ROLE[db_owner] ADD MEMBER[" + sqlUser + "]",
-                            sqlcon);
-                            command.ExecuteNonQuery();
-                        }
-                        catch { }
+                        // for home type
+                        SqlCommand command = new SqlCommand("ALTER USER[" + sqlUser + "] WITH LOGIN = [" + sqlUser + "] " +
+                        "USE[" + sqlDbName + "] " +
+                        "ALTER ROLE[db_owner] ADD MEMBER[" + sqlUser + "]",
+                        sqlcon);
+                        command.ExecuteNonQuery();
                     }
 
                     sqlcon.Close();
@@ -204,8 +200,10 @@ namespace IntegraInstaller
                 return false;
             }
 
-            Process p = startProcess("expand.exe", "\"" + source + "\" \"" + destination + dbName + ".mdf\"");
-            p.WaitForExit();
+            using (Process p = startProcess("expand.exe", "\"" + source + "\" \"" + destination + dbName + ".mdf\""))
+            {
+                p.WaitForExit();
+            }
             return true;
         }
         public void installDB(string pathToExe, string pathToConf)
@@ -217,13 +215,17 @@ namespace IntegraInstaller
 
             //unzip
             Console.WriteLine("PcBrowser: extracion");
-            Process p = startProcess(pathToExe, "/u /x:" + extractionDir);
-            p.WaitForExit();
+            using (Process p = startProcess(pathToExe, "/u /x:\"" + extractionDir.TrimEnd('\\') + "\""))
+            {
+                p.WaitForExit();
+            }
 
             //install
             Console.WriteLine("PcBrowser: installation");
-            p = startProcess(extractionDir + "SETUP.exe", "/ConfigurationFile=\"" + pathToConf + "\"");
-            p.WaitForExit();
+            using (Process p = startProcess(extractionDir + "SETUP.exe", "/ConfigurationFile=\"" + pathToConf + "\""))
+            {
+                p.WaitForExit();
+            }
             Console.WriteLine("PcBrowser: end of isntallation");
         }
     }

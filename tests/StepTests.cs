@@ -37,7 +37,7 @@ namespace IntegraInstaller.Tests
         }
 
         [Fact]
-        public void UnpackCabUnpacksEveryFileOrTheNamedOne()
+        public void UnpackCabUnpacksEveryFileOrTheNamedOneAndFailsOnAMissingArchive()
         {
             ConnectionData.mainFolderPath = ProgramFiles + "Garrino Ing\\";
             Directory.CreateDirectory(InstallProc.InstallProc.TemporaryDir);
@@ -53,6 +53,9 @@ namespace IntegraInstaller.Tests
                 + "<Items><Item>database.cab</Item><Item>IntegraCAD</Item><Item>mdf</Item><Item>Data\\</Item></Items></Exception>")));
             Assert.Equal(new[] { "IntegraCAD.mdf" }, Directory.GetFiles(ProgramFiles + "Garrino Ing/Data").Select(Path.GetFileName));
             Assert.Equal("template data\n", File.ReadAllText(ProgramFiles + "Garrino Ing/Data/IntegraCAD.mdf"));
+
+            Assert.False(ExceptionDispatcher.Handle(XElement.Parse("<Exception><Name>UnpackCAB</Name>"
+                + "<Items><Item>missing.cab</Item><Item></Item><Item></Item><Item>IntegraCAD</Item></Items></Exception>")));
         }
     }
 }

@@ -29,8 +29,7 @@ namespace IntegraInstaller.Exceptions
 
             bkg_wrk.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bkg_wrk_RunWorkerCompleted);
 
-            ManageCab(exceptions);
-            return true;
+            return ManageCab(exceptions);
         }
 
 
@@ -55,18 +54,19 @@ namespace IntegraInstaller.Exceptions
         }
 
 
-        internal static void ManageCab(XElement exceptions) {
+        internal static bool ManageCab(XElement exceptions) {
             try {
                 var exps = exceptions.Descendants("Items");
                 var Name = exps.Descendants("Item").ElementAt(0).Value.ToString();
                 var FileName = exps.Descendants("Item").ElementAt(1).Value.ToString();
                 var FileExt = exps.Descendants("Item").ElementAt(2).Value.ToString();
                 var Folder = exps.Descendants("Item").ElementAt(3).Value.ToString();
-                UnpackCab(InstallProc.InstallProc.TemporaryDir + Name, string.IsNullOrEmpty(Folder) ? ConnectionData.mainFolderPath : ConnectionData.mainFolderPath + Folder, FileName, FileExt);
+                return UnpackCab(InstallProc.InstallProc.TemporaryDir + Name, string.IsNullOrEmpty(Folder) ? ConnectionData.mainFolderPath : ConnectionData.mainFolderPath + Folder, FileName, FileExt);
             }catch(Exception e)
             {
                 ExceptionLogging.SendErrorToText(e);
             }
+            return false;
         }
 
         internal static bool UnpackCab(String source, String destination, String FileName, String FileExt)
@@ -83,15 +83,18 @@ namespace IntegraInstaller.Exceptions
                     cmd = string.Format("expand -r \"{0}\" -f:* \"{1}\"", StripQuotes(source), StripQuotes(destination));
                 else
                     cmd = string.Format("expand \"{0}\" \"{1}{2}.{3}\"", StripQuotes(source), StripQuotes(destination), StripQuotes(FileName), StripQuotes(FileExt));
-                var proc = sendCommandToCmd(cmd);
-                proc.WaitForExit();//This is using the method on the instance of proc which is created with the new keyword so it will work..
+                using (var proc = sendCommandToCmd(cmd))
+                {
+                    proc.WaitForExit();//This is using the method on the instance of proc which is created with the new keyword so it will work..
+                    return proc.ExitCode == 0;
+                }
             }
             catch (Exception err)
             {
                 ExceptionLogging.SendErrorToText(err);
             }
 
-            return true;
+            return false;
         }
 
         private static string StripQuotes(string value)
