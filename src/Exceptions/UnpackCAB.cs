@@ -78,7 +78,7 @@ namespace IntegraInstaller.Exceptions
                     Directory.CreateDirectory(destination);
                 }
                 ExceptionLogging.NotifyActionToText(string.Format("Notification: Unpacking {0} to {1}{2}.{3}",source,destination,FileName,FileExt));
-                var cmd = string.Format("expand {0} '{1}{2}.{3}'",source,destination,FileName,FileExt);
+                string cmd;
                 if(string.IsNullOrEmpty(FileExt))
                     cmd = string.Format("expand -r \"{0}\" -f:* \"{1}\"", StripQuotes(source), StripQuotes(destination));
                 else
